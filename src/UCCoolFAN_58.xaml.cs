@@ -139,8 +139,6 @@ namespace RenvaZo
             m_csCoolFanParam.HallEdge = 0;
 
 
-            // 提前角设置的上限占空比
-            m_csCoolFanParam.LeadAngleDutyMax = 35;
             // Target Speed
             m_csCoolFanParam.TgtSpeed = 0;
         }
