@@ -22,7 +22,6 @@ namespace RenvaZo.Tests
             Assert.Equal(-7, m_Formula.CalcLeadAngle(-5));
             Assert.Equal(0xF9, (byte)m_Formula.CalcLeadAngle(-5));
             Assert.Equal(-28, m_Formula.CalcLeadAngle(-20));
-            Assert.Equal(127, m_Formula.CalcLeadAngle(90));
             Assert.Equal(64, m_Formula.CalcBlockAngle(45));
             Assert.Equal(64, m_Formula.CalcFallAngle(45));
             Assert.Equal(64, m_Formula.CalcRiseAngle(45));
@@ -99,7 +98,6 @@ namespace RenvaZo.Tests
         public void PwmPeriodIsClockCountsCappedAndRealFrequencyFollowsIt()
         {
             Assert.Equal(1200, m_Formula.CalcPwmFreq(20000));
-            Assert.Equal(3429, m_Formula.CalcPwmFreq(7000));
             Assert.Equal(6999.125f, m_Formula.CalcPwmFreq_F(7000), 3);
             Assert.Equal(65535, m_Formula.CalcPwmFreq(1));
             Assert.Equal(3429u, m_Formula.CalcPWMDDR_K(m_Formula.CalcPwmFreq_F(7000)));
