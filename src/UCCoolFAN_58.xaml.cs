@@ -1066,6 +1066,7 @@ namespace RenvaZo
             DataGridViewRow DgvRow = dgv.RowTemplate;
             System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(dgv.Handle);
             double dpiX = g.DpiX / 96;
+            g.Dispose();
             // The row height is scaled for DPI. For example, 29 px at 96 dpi becomes 43.5 at 144
             // dpi, which rounds to even, giving 44.
             DgvRow.Height = System.Convert.ToInt32(29 * dpiX);
@@ -1671,10 +1672,17 @@ namespace RenvaZo
             string newFileName = AppDomain.CurrentDomain.BaseDirectory + @"UserCode\FU5821_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bin";
 
             CalcParams(buf, 0, buf.Length);
-            // File.Copy throws if the target name already exists, for example after two clicks
-            // within the same second.
-            System.IO.File.Copy(orgFileName, newFileName);
-            blRet = MergeParam2BinFile(buf, newFileName, fileOffset, len);
+            // A second click within the same second overwrites that second's file. A missing
+            // template or a locked file is reported as a failed generation.
+            try
+            {
+                System.IO.File.Copy(orgFileName, newFileName, true);
+                blRet = MergeParam2BinFile(buf, newFileName, fileOffset, len);
+            }
+            catch (IOException)
+            {
+                blRet = false;
+            }
            
             if (blRet)
             {
