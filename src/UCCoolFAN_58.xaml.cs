@@ -1001,14 +1001,14 @@ namespace RenvaZo
             int i = 0;
             DataRow dr;
             byte[] nInput = new byte[11] { 0, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100 };
-            UInt16[] nTagSpeed = new UInt16[11] { 0, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30 };
+            UInt16[] nTgtSpeed = new UInt16[11] { 0, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30 };
 
             for (i = 0; i < nInput.Length; i++)
             {
                 nInput[i] = (byte)(i * 10);
                 // The closed-loop default target is the input percentage of 10000 rpm. For
                 // example, 50% gives 5000 rpm.
-                nTagSpeed[i] = (UInt16)Math.Round(nInput[i] / 100.0 * 10000,0);
+                nTgtSpeed[i] = (UInt16)Math.Round(nInput[i] / 100.0 * 10000,0);
             }
 
             dtSpeedCurve_CL = new DataTable();
@@ -1019,7 +1019,7 @@ namespace RenvaZo
             {
                 dr = dtSpeedCurve_CL.NewRow();
                 dr["Input(%)"] = nInput[i];
-                dr["TargetSpeed(rpm)"] = nTagSpeed[i];
+                dr["TargetSpeed(rpm)"] = nTgtSpeed[i];
                 dtSpeedCurve_CL.Rows.Add(dr);
             }
         }
@@ -1628,7 +1628,7 @@ namespace RenvaZo
             // OpenOrCreate keeps the copied template, so only the bytes at fileOffset are
             // overwritten.
             FileStream fs = new FileStream(binFile, FileMode.OpenOrCreate);
-            BinaryWriter br = new BinaryWriter(fs);
+            BinaryWriter bw = new BinaryWriter(fs);
             const int _UNIT = 128;
             int writeSize = _UNIT;
             int i = 0;
@@ -1636,7 +1636,7 @@ namespace RenvaZo
 
             // The parameter block is written at byte offset 0x1680 = 5760. With 256 bytes it ends
             // at 6016, inside the 6144-byte image that btn_Open_Click accepts.
-            br.BaseStream.Seek(fileOffset, SeekOrigin.Begin);
+            bw.BaseStream.Seek(fileOffset, SeekOrigin.Begin);
 
             while (i < len)
             {
@@ -1646,12 +1646,12 @@ namespace RenvaZo
               
                 Array.Copy(buffer, i, tmpBuffer, 0, writeSize);
                 
-                br.Write(tmpBuffer, 0, writeSize);
+                bw.Write(tmpBuffer, 0, writeSize);
 
                 i += writeSize;
             }
 
-            br.Close();
+            bw.Close();
             fs.Close();
 
             return true;
