@@ -1444,12 +1444,10 @@ namespace RenvaZo
         /// <returns>以15bit定标的整数</returns>
         private UInt16 Q15(double value)
         {
-            UInt16 retVal = 0;
             // A value is scaled by 32767 and rounded. For example, 0.5 gives 16383.5, which
             // Math.Round rounds to even, giving 16384. Inputs above about 2.0 do not fit in
             // UInt16.
-            retVal = (UInt16)(Math.Round(value * PWM_Q, 0));
-            return retVal;
+            return (UInt16)(Math.Round(value * PWM_Q, 0));
         }
         #endregion
 
